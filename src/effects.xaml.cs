@@ -69,6 +69,7 @@ namespace Ixtelin.Synapse3.BTEffects
 
         private void Effects_Unloaded(object sender, RoutedEventArgs e)
         {
+            Unload();
         }
 
         /// <summary>
