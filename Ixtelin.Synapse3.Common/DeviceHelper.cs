@@ -24,18 +24,23 @@ namespace Ixtelin.Synapse3.Common
 
     public static class DeviceHelper
     {
-        private static readonly XmlSerializer definitionsSerializer = new XmlSerializer(typeof(List<DeviceInstance>), new XmlRootAttribute("DeviceDefinitions"));
+        private static readonly Lazy<List<DeviceInstance>> definitions = new Lazy<List<DeviceInstance>>(ReadDefinitions);
 
         /// <summary>
-        /// Reads the device definitions shipped beside the program; a product they don't list
-        /// gives null.
+        /// Looks the product up in the device definitions shipped beside the program; a product
+        /// they don't list gives null.
         /// </summary>
         public static DeviceInstance GetDeviceInstance(Device device)
         {
+            return definitions.Value.FirstOrDefault(d => d.Product_ID == device.Product_ID);
+        }
+
+        private static List<DeviceInstance> ReadDefinitions()
+        {
+            XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<DeviceInstance>), new XmlRootAttribute("DeviceDefinitions"));
             using (XmlReader xmlReader = XmlReader.Create(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceDefinitions.xml")))
             {
-                List<DeviceInstance> definitions = (List<DeviceInstance>)definitionsSerializer.Deserialize(xmlReader);
-                return definitions.FirstOrDefault(d => d.Product_ID == device.Product_ID);
+                return (List<DeviceInstance>)xmlSerializer.Deserialize(xmlReader);
             }
         }
     }
