@@ -154,8 +154,11 @@ namespace Ixtelin.Synapse3.BTEffects
                         // The firmware effect read back for this device handle; it is tagged with
                         // the active profile and device before it is used.
                         effect = effectsClient.GetFWBasicLighting(objDevice.Handle);
-                        effect.Profile = GetSetProfile;
-                        effect.Device = deviceinfo;
+                        if (effect != null)
+                        {
+                            effect.Profile = GetSetProfile;
+                            effect.Device = deviceinfo;
+                        }
                         // An effect with a null or empty name leaves the combo box selection as it
                         // is.
                         if (effect != null && effect.BasicEffect != null && !String.IsNullOrEmpty(effect.BasicEffect.Effect))
