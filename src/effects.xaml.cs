@@ -511,9 +511,8 @@ namespace Ixtelin.Synapse3.BTEffects
                             // colour or slider events treat it as the current effect.
                             selectedEffectType = effect.BasicEffect.Effect == "spectrum" ? UtilityFunctions.GetLocalizedValue(EffectType.Spectrum) : (string)(Application.Current.TryFindResource(UtilityFunctions.UppercaseFirst(effect.BasicEffect.Effect)));
                         }
-                        // Reset only on the success path; if an exception is thrown above, the
-                        // flag stays true and the control handlers keep skipping their firmware
-                        // writes until the next selection completes.
+                        // Also reset in the catch below, so a failed selection does not leave
+                        // the control handlers skipping their firmware writes.
                         callfromSelectionChange = false;
                     }
                     else
@@ -523,8 +522,8 @@ namespace Ixtelin.Synapse3.BTEffects
                 }
                 catch (Exception ex)
                 {
+                    callfromSelectionChange = false;
                     RzLogger.WriteLogs("Device Name: " + ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Name + Environment.NewLine + "Exception: " + Environment.NewLine + ex.ToString());
-
                 }
                 // e is null when SetEffect calls this handler directly.
                 if (e != null)
