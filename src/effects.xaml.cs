@@ -460,7 +460,7 @@ namespace Ixtelin.Synapse3.BTEffects
 
                                 // A null or unknown stored direction maps the toggle to checked;
                                 // the checked state means right, down or clock, matching
-                                // WaveToggle_Checked.
+                                // WaveToggle_Click.
                                 if (effect.BasicEffect.Direction == null ||
                                     effect.BasicEffect.Direction.ToLower(CultureInfo.InvariantCulture) == "right" ||
                                     effect.BasicEffect.Direction.ToLower(CultureInfo.InvariantCulture) == "down" || effect.BasicEffect.Direction.ToLower(CultureInfo.InvariantCulture) == "clock")
@@ -778,7 +778,7 @@ namespace Ixtelin.Synapse3.BTEffects
         /// Writes Colors[1], so it expects the effect to carry two colour slots, as breathing and
         /// starlight do.
         /// </summary>
-        private async void breathingColorPicker2_ColorChanged(object sender, CustomColorPicker.ColorSelectedEventArgs e)
+        private async void ColorPicker2_ColorChanged(object sender, CustomColorPicker.ColorSelectedEventArgs e)
         {
             if (effect != null && effect.BasicEffect != null)
             {
@@ -806,7 +806,7 @@ namespace Ixtelin.Synapse3.BTEffects
         /// Saves the picked colour as the default for the current effect type before applying it to
         /// slot 0.
         /// </summary>
-        private async void breathingColorPicker1_ColorChanged(object sender, CustomColorPicker.ColorSelectedEventArgs e)
+        private async void ColorPicker1_ColorChanged(object sender, CustomColorPicker.ColorSelectedEventArgs e)
         {
             if (effect != null && effect.BasicEffect != null)
             {                
@@ -844,7 +844,7 @@ namespace Ixtelin.Synapse3.BTEffects
         /// <summary>
         /// The slider snaps to ticks between 1 and 3, so casting NewValue gives 1, 2 or 3.
         /// </summary>
-        private async void ReactiveDurationSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        private async void DurationSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             if (effect != null && effect.BasicEffect != null)
             {                
@@ -866,7 +866,7 @@ namespace Ixtelin.Synapse3.BTEffects
         /// The toggle is disabled while the write is pending, so rapid clicks cannot queue
         /// overlapping writes; the catch re-enables it.
         /// </summary>
-        private async void WaveToggle_Checked(object sender, RoutedEventArgs e)
+        private async void WaveToggle_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -899,7 +899,7 @@ namespace Ixtelin.Synapse3.BTEffects
                 RzLogger.WriteLogs("Device Name: " + ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Name + Environment.NewLine + "Message: " + Environment.NewLine + ex.Message);
             }
         }
-        private async void WheelToggle_Checked(object sender, RoutedEventArgs e)
+        private async void WheelToggle_Click(object sender, RoutedEventArgs e)
         {
             try
             {
