@@ -257,7 +257,7 @@ namespace Ixtelin.Synapse3.BTEffects
                             // The stored effect is reused only when the selection matches the
                             // effect last read or sent; otherwise a fresh effect is built from the
                             // saved user defaults.
-                            if (effect != null && effect.BasicEffect != null && selectedEffectType == ((ComboBox)sender).SelectedValue.ToString())
+                            if (effect != null && effect.BasicEffect != null && selectedEffectType == selectedVal)
                             {
                                 ColorPicker1.Color = RzColorToColor(effect.BasicEffect.Colors[0]);
                                 ColorPicker2.Color = RzColorToColor(effect.BasicEffect.Colors[1]);
@@ -296,7 +296,7 @@ namespace Ixtelin.Synapse3.BTEffects
                             ColorPicker1.IsEnabled = true;
                             ColorPicker2.IsEnabled = true;
                             FirstColorStack.Visibility = Visibility.Visible;
-                            if (effect != null && effect.BasicEffect != null && selectedEffectType == ((ComboBox)sender).SelectedValue.ToString())
+                            if (effect != null && effect.BasicEffect != null && selectedEffectType == selectedVal)
                             {
                                 ColorPicker1.Color = RzColorToColor(effect.BasicEffect.Colors[0]);
                             }
@@ -316,7 +316,7 @@ namespace Ixtelin.Synapse3.BTEffects
                             ColorPicker1.IsEnabled = true;
                             ColorPicker2.IsEnabled = true;
                             FirstColorStack.Visibility = Visibility.Visible;
-                            if (effect != null && effect.BasicEffect != null && selectedEffectType == ((ComboBox)sender).SelectedValue.ToString())
+                            if (effect != null && effect.BasicEffect != null && selectedEffectType == selectedVal)
                             {
                                 ColorPicker1.Color = RzColorToColor(effect.BasicEffect.Colors[0]);
                             }
@@ -381,7 +381,7 @@ namespace Ixtelin.Synapse3.BTEffects
                                 FirstColorStack.Visibility = Visibility.Visible;
                                 SliderStack.Visibility = Visibility.Visible;
                             }
-                            if (effect != null && effect.BasicEffect != null && selectedEffectType == ((ComboBox)sender).SelectedValue.ToString())
+                            if (effect != null && effect.BasicEffect != null && selectedEffectType == selectedVal)
                             {
                                 ColorPicker1.Color = RzColorToColor(effect.BasicEffect.Colors[0]);
                                 AssignValueDuration(effect.BasicEffect.Duration,DurationSlider);
@@ -410,7 +410,7 @@ namespace Ixtelin.Synapse3.BTEffects
                             SecondColorStack.Visibility = Visibility.Visible;
                             DisplayCheckBox.Visibility = Visibility.Visible;
                             SliderStack.Visibility = Visibility.Visible;
-                            if (effect != null && effect.BasicEffect != null && selectedEffectType == ((ComboBox)sender).SelectedValue.ToString())
+                            if (effect != null && effect.BasicEffect != null && selectedEffectType == selectedVal)
                             {
                                 ColorPicker1.Color = RzColorToColor(effect.BasicEffect.Colors[0]);
                                 ColorPicker2.Color = RzColorToColor(effect.BasicEffect.Colors[1]);
@@ -455,7 +455,7 @@ namespace Ixtelin.Synapse3.BTEffects
                             ColorPicker1.IsEnabled = true;
                             ColorPicker2.IsEnabled = true;
                             SetWaveDirectionToggle();
-                            if (effect != null && effect.BasicEffect != null && selectedEffectType == ((ComboBox)sender).SelectedValue.ToString())
+                            if (effect != null && effect.BasicEffect != null && selectedEffectType == selectedVal)
                             {
 
                                 // A null or unknown stored direction maps the toggle to checked;
@@ -502,7 +502,7 @@ namespace Ixtelin.Synapse3.BTEffects
                         // or sent to the device, so this send happens only when the user picks a
                         // different effect; re-selecting the current one only repopulates the
                         // controls from the loaded effect.
-                        if (selectedEffectType != null && selectedEffectType != ((ComboBox)sender).SelectedValue.ToString())
+                        if (selectedEffectType != null && selectedEffectType != selectedVal)
                         {                           
                             effect.Device = deviceinfo;
                             effect.Profile = GetSetProfile;
